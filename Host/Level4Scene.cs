@@ -1,0 +1,9 @@
+namespace Host
+{
+	static class Level4Scene
+	{
+		public static void Build()
+		{
+		}
+	}
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class ButtonManager : MonoBehaviour
+{
+	public void RateUsOnClick()
+	{
+		Instantiate(Resources.Load<RateUsController>("RateUsCanvas"));
+	}
+}
