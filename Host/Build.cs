@@ -1,6 +1,7 @@
 // Helpers the scene builders use to make objects as the editor would: UI rects, images, buttons
 // wired with persistent listeners, and placeholder audio clips (a name and a length, no sound).
 using System;
+using System.Linq;
 using UnityEditor.Events;
 using UnityEngine;
 using UnityEngine.Events;
@@ -95,8 +96,20 @@ namespace Host
 			return popup;
 		}
 
+		/// <summary>
+		/// Wakes the scene's roots. Each canvas's blocker is drawn over its buttons, and its Next button over
+		/// the blocker.
+		/// </summary>
 		public static void Activate(params Component[] roots)
 		{
+			foreach (GameUICanvas canvas in roots.Select(r => r.GetComponent<GameUICanvas>()).Where(c => c != null))
+			{
+				canvas._blockView.transform.SetAsLastSibling();
+				if (canvas._btnNext != null)
+				{
+					canvas._btnNext.SetAsLastSibling();
+				}
+			}
 			foreach (Component root in roots)
 			{
 				root.gameObject.SetActive(true);

@@ -89,15 +89,10 @@ namespace Host
 			return float.Parse(text, CultureInfo.InvariantCulture);
 		}
 
-		static IEnumerable<GameObject> ActiveObjects()
+		/// <summary>The first active T, in drawing order, on an object of that name, or of that end of its path such as Makeup/Btn.</summary>
+		static T Find<T>(string name) where T : Component
 		{
-			return UnityEngine.Object.FindObjectsOfType<Transform>().Select(t => t.gameObject).Where(go => go.activeInHierarchy);
-		}
-
-		/// <summary>An active object by name, or by the end of its path such as Makeup/Btn.</summary>
-		static GameObject Find(string name)
-		{
-			return ActiveObjects().FirstOrDefault(go => PathOf(go.transform).EndsWith("/" + name) || PathOf(go.transform) == name);
+			return UnityEngine.Object.FindObjectsOfType<T>().FirstOrDefault(c => PathOf(c.transform).EndsWith("/" + name) || PathOf(c.transform) == name);
 		}
 
 		static string PathOf(Transform t)
@@ -107,27 +102,25 @@ namespace Host
 
 		void Click(string name)
 		{
-			GameObject go = Find(name);
-			KTButton button = go == null ? null : go.GetComponent<KTButton>();
+			KTButton button = Find<KTButton>(name);
 			if (button == null)
 			{
 				EngineLoop.Print("refused: no button " + name);
 				return;
 			}
+			GameObject go = button.gameObject;
 			Image image = go.GetComponent<Image>();
 			if (image != null && !image.raycastTarget)
 			{
 				EngineLoop.Print("refused: " + name + " is not a raycast target");
 				return;
 			}
-			bool inPopup = go.GetComponentInParentOf<BasePopupScene>();
-			foreach (GameUICanvas canvas in UnityEngine.Object.FindObjectsOfType<GameUICanvas>())
+			List<Transform> drawn = UnityEngine.Object.FindObjectsOfType<Transform>().ToList();
+			if (UnityEngine.Object.FindObjectsOfType<GameUICanvas>().Any(c => c._blockView != null && c._blockView.activeInHierarchy
+				&& drawn.IndexOf(c._blockView.transform) > drawn.IndexOf(go.transform)))
 			{
-				if (!inPopup && canvas._blockView != null && canvas._blockView.activeInHierarchy)
-				{
-					EngineLoop.Print("refused: the block view is up");
-					return;
-				}
+				EngineLoop.Print("refused: the block view is up");
+				return;
 			}
 			Press(go);
 			EngineLoop.Run(0.2f);
@@ -162,18 +155,18 @@ namespace Host
 
 		void Drag(string name, string targetName, float seconds)
 		{
-			GameObject go = Find(name);
-			GameObject target = Find(targetName);
-			UGUIDrag drag = go == null ? null : go.GetComponent<UGUIDrag>();
+			UGUIDrag drag = Find<UGUIDrag>(name);
+			Transform target = Find<Transform>(targetName);
 			if (drag == null || target == null)
 			{
 				EngineLoop.Print("refused: no drag " + name + " or target " + targetName);
 				return;
 			}
+			GameObject go = drag.gameObject;
 			Collider2D collider = target.GetComponent<Collider2D>();
 			bool touches = collider != null && collider.enabled;
 			drag.OnBeginDrag(new PointerEventData());
-			Vector3 to = target.transform.localPosition;
+			Vector3 to = target.localPosition;
 			drag.OnDrag(new PointerEventData { position = new Vector2(to.x, to.y) });
 			if (touches)
 			{
@@ -249,12 +242,12 @@ namespace Host
 			}
 			if (type == typeof(GameObject))
 			{
-				return Find(text);
+				return Find<Transform>(text)?.gameObject;
 			}
 			if (typeof(Component).IsAssignableFrom(type))
 			{
-				GameObject go = Find(text);
-				return go == null ? null : go.GetComponent(type);
+				Transform found = Find<Transform>(text);
+				return found == null ? null : found.GetComponent(type);
 			}
 			return Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
 		}
@@ -327,21 +320,6 @@ namespace Host
 		static string F(string format, params object[] args)
 		{
 			return string.Format(CultureInfo.InvariantCulture, format, args);
-		}
-	}
-
-	static class GameObjectExtensions
-	{
-		public static bool GetComponentInParentOf<T>(this GameObject go) where T : Component
-		{
-			for (Transform t = go.transform; t != null; t = t.parent)
-			{
-				if (t.GetComponent<T>() != null)
-				{
-					return true;
-				}
-			}
-			return false;
 		}
 	}
 }

@@ -48,7 +48,7 @@ namespace UnityEngine
 				AudioClip clip = AudioClip.ReadWav(Path.Combine(Application.dataPath, "Resources", path + ".wav"));
 				if (clip != null)
 				{
-					clip.name = Path.GetFileName(path);
+					clip.name = path;
 					_assets[path] = clip;
 				}
 				return clip as T;
@@ -212,17 +212,7 @@ namespace UnityEngine
 				return;
 			}
 			_time = normalizedTime * _clip.length;
-			EngineLoop.Print(string.Format("[anim] {0}: {1}", PathName(), stateName));
-		}
-
-		string PathName()
-		{
-			Transform t = transform;
-			while (t.parent != null && t.GetComponent<MonoBehaviour>() == null)
-			{
-				t = t.parent;
-			}
-			return t.name;
+			EngineLoop.Print(string.Format("[anim] {0}: {1}", transform.parent == null ? name : transform.parent.name, stateName));
 		}
 
 		internal override void EngineUpdate(float deltaTime)

@@ -82,6 +82,15 @@ namespace UnityEngine
 			return _children[index];
 		}
 
+		public void SetAsLastSibling()
+		{
+			if (_parent != null)
+			{
+				_parent._children.Remove(this);
+				_parent._children.Add(this);
+			}
+		}
+
 		public int GetSiblingIndex()
 		{
 			return _parent == null ? 0 : _parent._children.IndexOf(this);
