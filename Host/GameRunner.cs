@@ -128,6 +128,7 @@ namespace Host
 
 		static void Press(GameObject go)
 		{
+			EngineLoop.StartPending();
 			foreach (IPointerDownHandler handler in go.GetComponents<IPointerDownHandler>())
 			{
 				handler.OnPointerDown(new PointerEventData());
@@ -165,6 +166,7 @@ namespace Host
 			GameObject go = drag.gameObject;
 			Collider2D collider = target.GetComponent<Collider2D>();
 			bool touches = collider != null && collider.enabled;
+			EngineLoop.StartPending();
 			drag.OnBeginDrag(new PointerEventData());
 			Vector3 to = target.localPosition;
 			drag.OnDrag(new PointerEventData { position = new Vector2(to.x, to.y) });

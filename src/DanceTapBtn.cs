@@ -89,14 +89,14 @@ public class DanceTapBtn : MonoBehaviour
 	private void ShowSuccess()
 	{
 		bool mute = true;
-		// The count cycles 0 to 4, and the voice plays only when it is 4. So the 5th, 10th and
-		// later multiples of five are heard.
-		if (_successSoundCount == 5 - 1)
+		// The count runs 1 to 5, and the voice plays when it reaches 5, then starts again. So the
+		// 5th, 10th and later multiples of five are heard.
+		_successSoundCount++;
+		if (_successSoundCount == 5)
 		{
 			mute = false;
 			_successSoundCount = 0;
 		}
-		_successSoundCount++;
 
 		string[] suStrings = { "Good", "Cool", "Perfect" };
 		int index = Random.Range(0, suStrings.Length);

@@ -68,15 +68,7 @@ namespace UnityEngine
 			FrameCount++;
 			SceneManagement.SceneManager.LoadPending();
 
-			List<MonoBehaviour> behaviours = ActiveBehaviours();
-			foreach (MonoBehaviour mb in behaviours)
-			{
-				if (!mb._started && mb && mb.isActiveAndEnabled)
-				{
-					mb._started = true;
-					Messages.Send(mb, "Start");
-				}
-			}
+			List<MonoBehaviour> behaviours = StartPending();
 			foreach (MonoBehaviour mb in behaviours)
 			{
 				if (mb._started && mb && mb.isActiveAndEnabled)
@@ -114,14 +106,26 @@ namespace UnityEngine
 			_destroyQueue.Clear();
 		}
 
-		static List<MonoBehaviour> ActiveBehaviours()
+		/// <summary>
+		/// Sends Start to the active behaviours that have not had it, as the engine does before a frame's
+		/// updates and input; returns the active behaviours.
+		/// </summary>
+		public static List<MonoBehaviour> StartPending()
 		{
-			var list = new List<MonoBehaviour>();
+			var behaviours = new List<MonoBehaviour>();
 			foreach (GameObject root in Roots.ToArray())
 			{
-				list.AddRange(root.GetComponentsInChildren<MonoBehaviour>());
+				behaviours.AddRange(root.GetComponentsInChildren<MonoBehaviour>());
 			}
-			return list;
+			foreach (MonoBehaviour mb in behaviours)
+			{
+				if (!mb._started && mb && mb.isActiveAndEnabled)
+				{
+					mb._started = true;
+					Messages.Send(mb, "Start");
+				}
+			}
+			return behaviours;
 		}
 
 		internal static void QueueDestroy(Object obj)
