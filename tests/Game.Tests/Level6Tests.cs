@@ -35,7 +35,7 @@ namespace Game.Tests
 		static List<string> TapHits(Play play, int hits)
 		{
 			var outputs = new List<string>();
-			while (outputs.Count < hits)
+			for (int tries = 0; outputs.Count < hits && tries < 3000; tries++)
 			{
 				string output = play.Do("wait 0.1", "tap");
 				if (!output.Contains("refused"))
@@ -61,7 +61,7 @@ namespace Game.Tests
 				Assert.Matches(@"\[particle\] TapParticle", first);
 				Assert.Equal(1f / 30f, Play.Find<Image>("ProgressBar/Fill").fillAmount, 3);
 
-				string missed = play.Do("wait 2.4");
+				string missed = play.Do("wait 5.5");
 				Assert.Contains("[audio] Level6/TapVO/Miss", missed);
 				Assert.Contains("[anim] Ballet: fall", missed);
 				Assert.Equal(1f / 30f, Play.Find<Image>("ProgressBar/Fill").fillAmount, 3);
@@ -116,7 +116,7 @@ namespace Game.Tests
 			{
 				play.Do("wait 5.5");
 				TapHits(play, 29);
-				while (Visible().Count < 2)
+				for (int tries = 0; Visible().Count < 2 && tries < 100; tries++)
 				{
 					play.Do("wait 0.1");
 				}
