@@ -46,11 +46,6 @@ public class ResManager : MonoBehaviour
 			this.assetPath = assetPath;
 			this.isAsync = isAsync;
 		}
-
-		public string Key
-		{
-			get { return string.Format("{0}|{1}|{2}", assetPath, assetType, url); }
-		}
 	}
 
 	public delegate void AssetCallback(Asset asset);
@@ -71,6 +66,11 @@ public class ResManager : MonoBehaviour
 	}
 
 	Dictionary<string, Asset> _dicCache = new Dictionary<string, Asset>();
+
+	static string GetKey(Asset asset)
+	{
+		return string.Format("{0}|{1}|{2}", asset.assetPath, asset.assetType, asset.url);
+	}
 
 	public void LoadAsset(Asset asset, AssetCallback onSuccess, AssetCallback onFail)
 	{
@@ -93,7 +93,7 @@ public class ResManager : MonoBehaviour
 	void DoLoad(Asset asset, AssetCallback onSuccess, AssetCallback onFail)
 	{
 		Asset cachedAsset;
-		if (_dicCache.TryGetValue(asset.Key, out cachedAsset) && cachedAsset.cached)
+		if (_dicCache.TryGetValue(GetKey(asset), out cachedAsset) && cachedAsset.cached)
 		{
 			onSuccess(cachedAsset);
 			return;
@@ -113,7 +113,7 @@ public class ResManager : MonoBehaviour
 		{
 			asset.sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f));
 		}
-		_dicCache[asset.Key] = asset;
+		_dicCache[GetKey(asset)] = asset;
 		onSuccess(asset);
 	}
 
@@ -127,9 +127,9 @@ public class ResManager : MonoBehaviour
 			return;
 		}
 		Asset cachedAsset;
-		if (_dicCache.TryGetValue(asset.Key, out cachedAsset) && cachedAsset == asset)
+		if (_dicCache.TryGetValue(GetKey(asset), out cachedAsset) && cachedAsset == asset)
 		{
-			_dicCache.Remove(asset.Key);
+			_dicCache.Remove(GetKey(asset));
 		}
 		if (null != asset.texture)
 		{

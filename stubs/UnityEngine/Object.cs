@@ -64,7 +64,8 @@ namespace UnityEngine
 			return Cloner.Clone(original);
 		}
 
-		public static void Destroy(Object obj, float delay = 0f)
+		/// <summary>The object goes at the end of the frame.</summary>
+		public static void Destroy(Object obj)
 		{
 			if (obj)
 			{

@@ -104,7 +104,7 @@ namespace Game.Tests
 			{
 				play.Do("wait 5.5");
 				List<string> taps = TapHits(play, 10);
-				int[] voiced = taps.Select((output, i) => output.Contains("[audio] Level6/TapVO/") ? i + 1 : 0).Where(i => i > 0).ToArray();
+				int[] voiced = taps.Select((output, i) => System.Text.RegularExpressions.Regex.IsMatch(output, @"TapVO/(Good|Cool|Perfect)") ? i + 1 : 0).Where(i => i > 0).ToArray();
 				Assert.Equal(new[] { 5, 10 }, voiced);
 			}
 		}

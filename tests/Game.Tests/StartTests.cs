@@ -87,6 +87,20 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void OwnedFullUnlockSkipsTheAdCounterAndTheBanner()
+		{
+			using (var play = new Play())
+			{
+				play.Start("SceneMap");
+				GameManager.Instance._firstInMap = false;
+				PluginManager.Instance.SetPurchased(GameManager.Instance.KEY_FULL, true);
+				string output = play.Do("wait 1");
+				Assert.Contains("EnterModule tabtablestyle_map ad=False", output);
+				Assert.DoesNotContain("ShowBanner", output);
+			}
+		}
+
+		[Fact]
 		public void EachLitActivityButtonLoadsItsSceneAndADimmedOneRefuses()
 		{
 			string[] buttons = { "Makeup", "Dressup", "StageDesign", "SkillPractice", "Doctor", "Gym" };
