@@ -12,11 +12,8 @@ namespace DragonBones
 			_owner = owner;
 		}
 
-		public string lastAnimationName { get; private set; }
-
 		public void Play(string animationName, int playTimes = -1)
 		{
-			lastAnimationName = animationName;
 			EngineLoop.Print(string.Format("[armature] {0}: {1}", _owner.name, animationName));
 		}
 	}

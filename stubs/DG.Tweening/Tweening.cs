@@ -16,11 +16,7 @@ namespace DG.Tweening
 		Unset,
 		Linear,
 		InSine,
-		OutSine,
-		InOutSine,
-		InQuad,
 		OutQuad,
-		InOutQuad,
 		InBack,
 		OutBack
 	}
@@ -54,20 +50,6 @@ namespace DG.Tweening
 		internal bool started;
 		internal bool killed;
 		internal float position;
-
-		public bool IsActive()
-		{
-			return !killed;
-		}
-
-		public void Kill(bool complete = false)
-		{
-			if (complete && !killed)
-			{
-				Goto(float.MaxValue);
-			}
-			killed = true;
-		}
 
 		internal float FullDuration
 		{
@@ -243,14 +225,6 @@ namespace DG.Tweening
 					return t;
 				case Ease.InSine:
 					return 1f - (float)Math.Cos(t * Math.PI / 2);
-				case Ease.OutSine:
-					return (float)Math.Sin(t * Math.PI / 2);
-				case Ease.InOutSine:
-					return -0.5f * ((float)Math.Cos(Math.PI * t) - 1f);
-				case Ease.InQuad:
-					return t * t;
-				case Ease.InOutQuad:
-					return t < 0.5f ? 2f * t * t : 1f - 2f * (1f - t) * (1f - t);
 				case Ease.InBack:
 					return t * t * ((s + 1f) * t - s);
 				case Ease.OutBack:

@@ -25,11 +25,6 @@ namespace UnityEngine.Events
 
 		[SerializeField] internal List<PersistentCall> _persistentCalls = new List<PersistentCall>();
 
-		public int GetPersistentEventCount()
-		{
-			return _persistentCalls.Count;
-		}
-
 		protected void InvokePersistent(object[] dynamicArgs)
 		{
 			foreach (PersistentCall call in _persistentCalls.ToArray())
@@ -62,16 +57,6 @@ namespace UnityEngine.Events
 			_runtime += call;
 		}
 
-		public void RemoveListener(UnityAction call)
-		{
-			_runtime -= call;
-		}
-
-		public void RemoveAllListeners()
-		{
-			_runtime = null;
-		}
-
 		public void Invoke()
 		{
 			InvokePersistent(new object[0]);
@@ -87,11 +72,6 @@ namespace UnityEngine.Events
 		public void AddListener(UnityAction<T0> call)
 		{
 			_runtime += call;
-		}
-
-		public void RemoveListener(UnityAction<T0> call)
-		{
-			_runtime -= call;
 		}
 
 		public void Invoke(T0 arg0)
@@ -146,7 +126,6 @@ namespace UnityEngine.EventSystems
 	public class PointerEventData : BaseEventData
 	{
 		public Vector2 position;
-		public Vector2 delta;
 	}
 
 	public interface IEventSystemHandler

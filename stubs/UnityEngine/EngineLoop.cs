@@ -20,7 +20,7 @@ namespace UnityEngine
 		/// <summary>Where the stand-ins print what the game does (audio, animations, logs).</summary>
 		public static TextWriter Out = Console.Out;
 
-		public static int FrameCount { get; private set; }
+		static int FrameCount { get; set; }
 
 		public static void Print(string line)
 		{
@@ -161,15 +161,6 @@ namespace UnityEngine
 			_coroutines.Add(coroutine);
 			Step(coroutine);
 			return coroutine;
-		}
-
-		internal static void StopCoroutines(MonoBehaviour owner)
-		{
-			foreach (Coroutine c in _coroutines.Where(c => c.Owner == owner).ToList())
-			{
-				c.Done = true;
-				_coroutines.Remove(c);
-			}
 		}
 
 		internal static void Invoke(MonoBehaviour target, string method, float delay)

@@ -142,10 +142,6 @@ namespace UnityEngine
 		{
 			return new RenderTexture(width, height, depthBuffer);
 		}
-
-		public static void ReleaseTemporary(RenderTexture temp)
-		{
-		}
 	}
 
 	public static class Graphics
@@ -208,7 +204,6 @@ namespace UnityEngine
 	public class SpriteRenderer : Renderer
 	{
 		public Sprite sprite;
-		public Color color = Color.white;
 	}
 
 	public class Camera : Behaviour
@@ -220,18 +215,9 @@ namespace UnityEngine
 		}
 	}
 
-	public enum RenderMode
-	{
-		ScreenSpaceOverlay,
-		ScreenSpaceCamera,
-		WorldSpace
-	}
-
 	public class Canvas : Behaviour
 	{
 		public Camera worldCamera;
-		public RenderMode renderMode;
-		public int sortingOrder;
 	}
 
 	public class ParticleSystem : Component
@@ -261,6 +247,5 @@ namespace UnityEngine
 
 	public class BoxCollider2D : Collider2D
 	{
-		public Vector2 size = Vector2.one;
 	}
 }

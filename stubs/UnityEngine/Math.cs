@@ -21,11 +21,6 @@ namespace UnityEngine
 			get { return new Vector2(0f, 0f); }
 		}
 
-		public static Vector2 one
-		{
-			get { return new Vector2(1f, 1f); }
-		}
-
 		public static Vector2 operator +(Vector2 a, Vector2 b)
 		{
 			return new Vector2(a.x + b.x, a.y + b.y);
@@ -34,11 +29,6 @@ namespace UnityEngine
 		public static Vector2 operator -(Vector2 a, Vector2 b)
 		{
 			return new Vector2(a.x - b.x, a.y - b.y);
-		}
-
-		public static Vector2 operator *(Vector2 a, float d)
-		{
-			return new Vector2(a.x * d, a.y * d);
 		}
 
 		public static bool operator ==(Vector2 a, Vector2 b)
@@ -168,11 +158,6 @@ namespace UnityEngine
 			get { return new Color(1f, 1f, 1f, 1f); }
 		}
 
-		public static Color black
-		{
-			get { return new Color(0f, 0f, 0f, 1f); }
-		}
-
 		public static Color clear
 		{
 			get { return new Color(0f, 0f, 0f, 0f); }
@@ -214,24 +199,9 @@ namespace UnityEngine
 			return value < 0f ? 0f : value > 1f ? 1f : value;
 		}
 
-		public static float Lerp(float a, float b, float t)
-		{
-			return a + (b - a) * Clamp01(t);
-		}
-
-		public static float LerpUnclamped(float a, float b, float t)
-		{
-			return a + (b - a) * t;
-		}
-
 		public static int Max(int a, int b)
 		{
 			return a > b ? a : b;
-		}
-
-		public static int RoundToInt(float f)
-		{
-			return (int)Math.Round(f);
 		}
 	}
 }

@@ -246,40 +246,6 @@ namespace UnityEngine
 			}
 		}
 
-		public static GameObject Find(string name)
-		{
-			foreach (GameObject root in EngineLoop.Roots.ToArray())
-			{
-				GameObject found = FindIn(root, name);
-				if (found != null)
-				{
-					return found;
-				}
-			}
-			return null;
-		}
-
-		static GameObject FindIn(GameObject go, string name)
-		{
-			if (!go._activeSelf)
-			{
-				return null;
-			}
-			if (go.name == name)
-			{
-				return go;
-			}
-			foreach (Transform child in go._transform._children)
-			{
-				GameObject found = FindIn(child.gameObject, name);
-				if (found != null)
-				{
-					return found;
-				}
-			}
-			return null;
-		}
-
 		public void SendMessage(string methodName, object value = null)
 		{
 			foreach (Component c in _components.ToArray())
@@ -415,19 +381,9 @@ namespace UnityEngine
 			return EngineLoop.StartCoroutine(this, routine);
 		}
 
-		public void StopAllCoroutines()
-		{
-			EngineLoop.StopCoroutines(this);
-		}
-
 		public void Invoke(string methodName, float time)
 		{
 			EngineLoop.Invoke(this, methodName, time);
-		}
-
-		public static void print(object message)
-		{
-			Debug.Log(message);
 		}
 	}
 

@@ -31,29 +31,6 @@ namespace UnityEngine
 			get { return _children.Count; }
 		}
 
-		/// <summary>World position: the local positions summed up the tree, scaled by each parent.</summary>
-		public Vector3 position
-		{
-			get
-			{
-				if (_parent == null)
-				{
-					return localPosition;
-				}
-				Vector3 s = _parent.lossyScale;
-				return _parent.position + new Vector3(localPosition.x * s.x, localPosition.y * s.y, localPosition.z * s.z);
-			}
-		}
-
-		public Vector3 lossyScale
-		{
-			get
-			{
-				Vector3 p = _parent == null ? Vector3.one : _parent.lossyScale;
-				return new Vector3(p.x * localScale.x, p.y * localScale.y, p.z * localScale.z);
-			}
-		}
-
 		/// <summary>Local values are kept whatever the worldPositionStays flag says.</summary>
 		public void SetParent(Transform newParent, bool worldPositionStays = true)
 		{
@@ -89,11 +66,6 @@ namespace UnityEngine
 				_parent._children.Remove(this);
 				_parent._children.Add(this);
 			}
-		}
-
-		public int GetSiblingIndex()
-		{
-			return _parent == null ? 0 : _parent._children.IndexOf(this);
 		}
 
 		public Transform Find(string path)
