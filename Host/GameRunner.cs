@@ -90,7 +90,7 @@ namespace Host
 		}
 
 		/// <summary>The first active T, in drawing order, on an object of that name, or of that end of its path such as Makeup/Btn.</summary>
-		static T Find<T>(string name) where T : Component
+		public static T Find<T>(string name) where T : Component
 		{
 			return UnityEngine.Object.FindObjectsOfType<T>().FirstOrDefault(c => PathOf(c.transform).EndsWith("/" + name) || PathOf(c.transform) == name);
 		}

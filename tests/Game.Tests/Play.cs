@@ -51,19 +51,14 @@ namespace Game.Tests
 
 		public static GameObject Find(string path)
 		{
-			return UnityEngine.Object.FindObjectsOfType<Transform>().Select(t => t.gameObject)
-				.FirstOrDefault(go => PathOf(go.transform).EndsWith("/" + path) || PathOf(go.transform) == path);
+			Transform found = GameRunner.Find<Transform>(path);
+			return found == null ? null : found.gameObject;
 		}
 
 		public static T Find<T>(string path) where T : Component
 		{
 			GameObject go = Find(path);
 			return go == null ? null : go.GetComponent<T>();
-		}
-
-		static string PathOf(Transform t)
-		{
-			return t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
 		}
 
 		/// <summary>Writes a PNG under StreamingAssets, one colour.</summary>
