@@ -73,6 +73,7 @@ namespace Host
 			canvas._cheerEffect = Host.Build.Clip("cheer_result", 2f);
 			canvas._cheerInLoopEffect = Host.Build.Clip("cheer_in_loop", 1f);
 			Host.Build.Activate(camera, manager, view, canvas);
+			canvas._btnChangeMusic.SetAsLastSibling();
 		}
 
 		static ResPreloadKit StagePiece(string name, Transform stage, string url)

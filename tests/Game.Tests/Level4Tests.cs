@@ -58,6 +58,9 @@ namespace Game.Tests
 				Assert.Contains("[audio] practice_vo_ballet", rest);
 				Assert.Contains("[audio] cheer (loop)", rest);
 				Assert.True(Play.Find<SpriteRenderer>("Audience").enabled);
+
+				Assert.Contains("[audio] BgMusic/Ballet/1 (loop)", play.Do("wait 6"));
+				Assert.Contains("[audio] BgMusic/Ballet/2 (loop)", play.Do("click BtnChangeMusic"));
 			}
 		}
 
