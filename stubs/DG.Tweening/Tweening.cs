@@ -13,7 +13,6 @@ namespace DG.Tweening
 
 	public enum Ease
 	{
-		Unset,
 		Linear,
 		InSine,
 		OutQuad,
@@ -30,7 +29,6 @@ namespace DG.Tweening
 	public enum RotateMode
 	{
 		Fast,
-		FastBeyond360,
 		WorldAxisAdd,
 		LocalAxisAdd
 	}

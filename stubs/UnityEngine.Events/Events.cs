@@ -94,11 +94,6 @@ namespace UnityEditor.Events
 			Add(unityEvent, call, false, 0);
 		}
 
-		public static void AddPersistentListener<T0>(UnityEvent<T0> unityEvent, UnityAction<T0> call)
-		{
-			Add(unityEvent, call, false, 0);
-		}
-
 		public static void AddIntPersistentListener(UnityEventBase unityEvent, UnityAction<int> call, int argument)
 		{
 			Add(unityEvent, call, true, argument);

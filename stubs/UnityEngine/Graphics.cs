@@ -118,15 +118,13 @@ namespace UnityEngine
 
 	public enum RenderTextureFormat
 	{
-		Default,
-		ARGB32
+		Default
 	}
 
 	public enum RenderTextureReadWrite
 	{
 		Default,
-		Linear,
-		sRGB
+		Linear
 	}
 
 	public class RenderTexture : Texture

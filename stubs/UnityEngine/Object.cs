@@ -59,11 +59,6 @@ namespace UnityEngine
 			return (T)Cloner.Clone(original);
 		}
 
-		public static Object Instantiate(Object original)
-		{
-			return Cloner.Clone(original);
-		}
-
 		/// <summary>The object goes at the end of the frame.</summary>
 		public static void Destroy(Object obj)
 		{
@@ -221,11 +216,6 @@ namespace UnityEngine
 			return _components.Where(c => c).OfType<T>().ToArray();
 		}
 
-		public T GetComponentInChildren<T>(bool includeInactive = false)
-		{
-			return GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
-		}
-
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false)
 		{
 			var result = new List<T>();
@@ -318,11 +308,6 @@ namespace UnityEngine
 		public T[] GetComponents<T>()
 		{
 			return _gameObject.GetComponents<T>();
-		}
-
-		public T GetComponentInChildren<T>(bool includeInactive = false)
-		{
-			return _gameObject.GetComponentInChildren<T>(includeInactive);
 		}
 
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false)

@@ -36,11 +36,6 @@ namespace UnityEngine
 	{
 		static System.Random _random = new System.Random();
 
-		public static void InitState(int seed)
-		{
-			_random = new System.Random(seed);
-		}
-
 		/// <summary>The int range leaves out max.</summary>
 		public static int Range(int min, int max)
 		{
@@ -65,23 +60,12 @@ namespace UnityEngine
 		{
 			EngineLoop.Print("[warning] " + message);
 		}
-
-		public static void LogError(object message)
-		{
-			EngineLoop.Print("[error] " + message);
-		}
 	}
 
 	public enum RuntimePlatform
 	{
-		OSXEditor,
-		OSXPlayer,
-		WindowsPlayer,
-		WindowsEditor,
 		IPhonePlayer,
-		Android,
-		LinuxPlayer,
-		LinuxEditor
+		LinuxPlayer
 	}
 
 	public static class Application
@@ -110,11 +94,6 @@ namespace UnityEngine
 				Directory.CreateDirectory(path);
 				return path;
 			}
-		}
-
-		public static void OpenURL(string url)
-		{
-			EngineLoop.Print("[url] open " + url);
 		}
 	}
 
@@ -165,16 +144,6 @@ namespace UnityEngine
 			Values[key] = value;
 		}
 
-		public static bool HasKey(string key)
-		{
-			return Values.ContainsKey(key);
-		}
-
-		public static void DeleteAll()
-		{
-			Values.Clear();
-		}
-
 		public static void Save()
 		{
 			File.WriteAllLines(FilePath, Values.Select(kv => kv.Key + "=" + kv.Value.ToString(CultureInfo.InvariantCulture)));
@@ -186,8 +155,7 @@ namespace UnityEngine.SceneManagement
 {
 	public enum LoadSceneMode
 	{
-		Single,
-		Additive
+		Single
 	}
 
 	public struct Scene
