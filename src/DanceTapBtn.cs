@@ -178,12 +178,13 @@ public class DanceTapBtn : MonoBehaviour
 		// The tip rises 140 units relative to its start over one second.
 		tempTip.DOAnchorPosY(140, 1.0f).SetRelative(true).OnComplete(() =>
 		{
-			// The tip is destroyed first, then the result callback runs, then the button is
-			// destroyed. The callback still sees the button alive.
+			// The tip is destroyed first, then the result callback runs, then the button and its
+			// particle are destroyed. The callback still sees the button alive.
 			DestroyImmediate(tempTip.gameObject, true);
 
 			callback();
 
+			DestroyImmediate(_tapParticle.gameObject, true);
 			DestroyImmediate(gameObject, true);
 		});
 	}

@@ -675,6 +675,10 @@ public class GameManager {
 		// the same size.
 		RenderTexture finalis = RenderTexture.GetTemporary(textureWidth, textureHeight, 0, RenderTextureFormat.Default, RenderTextureReadWrite.Linear);
 		Graphics.Blit(tex, finalis);
+		if (null == target.GetComponent <SpriteRenderer> ()) {
+			// The painter's copy was made above for this blit alone.
+			Object.Destroy (tex);
+		}
 		RenderTexture preRender = RenderTexture.active;
 		RenderTexture.active = finalis;
 
@@ -683,6 +687,7 @@ public class GameManager {
 		targetTexture.Apply();
 
 		RenderTexture.active = preRender;
+		RenderTexture.ReleaseTemporary (finalis);
 		list.Add (targetTexture);
 	}
 
@@ -723,6 +728,11 @@ public class GameManager {
 			finalTexture.Apply ();
 		}
 		SaveTextureToLocal (finalTexture, saveName);
+		// The layers and the blend were made for this save alone.
+		foreach (Texture2D texture in listTexture) {
+			Object.Destroy (texture);
+		}
+		Object.Destroy (finalTexture);
 	}
 
 	/// <summary>

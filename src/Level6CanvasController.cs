@@ -192,10 +192,11 @@ public class Level6CanvasController : GameUICanvas
 		_listTapBtnIndex.Clear();
 		_preloadImgList.Clear();
 
-		while (_listTapBtnIndex.Count > 0)
+		do
 		{
 			_preloadImgList.Add(GetTapBtnName());
 		}
+		while (_listTapBtnIndex.Count > 0);
 
 		_preloadImgList.Add("Level6/Tip/Cool.png");
 		_preloadImgList.Add("Level6/Tip/Good.png");

@@ -89,9 +89,8 @@ public class ModelHandler : BaseModelHandler
 
     public void UpdateCloth(CLOTH_TYPE clothType, int index, CallbackType.CallbackI callback = null)
     {
-        // The indexer throws KeyNotFoundException for a type with no component. The -1 here
-        // handles only a null entry.
-        if(null == _dicCloth[clothType])
+        // A type with no cloth component, or a null entry, answers -1.
+        if(!_dicCloth.ContainsKey(clothType) || null == _dicCloth[clothType])
         {
             if (null != callback)
             {

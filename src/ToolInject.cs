@@ -198,7 +198,7 @@ public class ToolInject : CollisionTriggerHandler
 
     void HideFingerTip()
     {
-        _tip.DOKill();
+        _tipFinger.DOKill();
         _tipFinger.gameObject.SetActive(false);
     }
 }

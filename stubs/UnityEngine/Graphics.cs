@@ -1,7 +1,9 @@
 // Stand-in for the engine's textures and drawing: Texture2D and RenderTexture hold real pixels (row 0
-// at the bottom), PNG goes through BigGustave, Graphics.Blit makes a scaled copy. Renderers, cameras,
-// particles and colliders hold state only: nothing is drawn.
+// at the bottom), PNG goes through BigGustave, Graphics.Blit makes a scaled copy, temporary render
+// textures come from a pool. Renderers, cameras, particles and colliders hold state only: nothing is
+// drawn.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using BigGustave;
 
@@ -136,9 +138,28 @@ namespace UnityEngine
 			Resize(width, height);
 		}
 
+		static readonly List<RenderTexture> _released = new List<RenderTexture>();
+
+		/// <summary>Temporary textures handed out and not yet released.</summary>
+		internal static int TemporaryInUse { get; private set; }
+
+		/// <summary>Hands back a released texture of the same size, else a new one.</summary>
 		public static RenderTexture GetTemporary(int width, int height, int depthBuffer = 0, RenderTextureFormat format = RenderTextureFormat.Default, RenderTextureReadWrite readWrite = RenderTextureReadWrite.Default)
 		{
-			return new RenderTexture(width, height, depthBuffer);
+			TemporaryInUse++;
+			RenderTexture pooled = _released.Find(t => t.width == width && t.height == height);
+			if (pooled == null)
+			{
+				return new RenderTexture(width, height, depthBuffer);
+			}
+			_released.Remove(pooled);
+			return pooled;
+		}
+
+		public static void ReleaseTemporary(RenderTexture temp)
+		{
+			TemporaryInUse--;
+			_released.Add(temp);
 		}
 	}
 

@@ -54,7 +54,7 @@ namespace Game.Tests
 				play.Do("wait 4");
 				Assert.Equal(520f, Play.Find<RectTransform>("ProgressBar").anchoredPosition.y);
 				Assert.Empty(Visible());
-				play.Do("wait 1.5");
+				play.Do("wait 2");
 				Assert.Equal(320f, Play.Find<RectTransform>("ProgressBar").anchoredPosition.y);
 
 				string first = TapHits(play, 1)[0] + play.Do("wait 2");

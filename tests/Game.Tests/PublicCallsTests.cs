@@ -100,7 +100,9 @@ namespace Game.Tests
 				painter.transform.SetParent(Play.Find("Stage").transform);
 				painter.AddComponent<RenderTexturePainter>();
 
+				int temporaryInUse = RenderTexture.TemporaryInUse;
 				play.Do("call GameManager.SaveTargetAsPNG Stage stage 16,16");
+				Assert.Equal(temporaryInUse, RenderTexture.TemporaryInUse);
 				var picture = new Texture2D(1, 1);
 				picture.LoadImage(File.ReadAllBytes(Path.Combine(play.PersistentPath, "tmp_stage.png")));
 				Assert.Equal(16, picture.width);

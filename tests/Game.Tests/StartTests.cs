@@ -39,6 +39,21 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void OpeningGoesOnWhenADancerHasNoPartForAClothType()
+		{
+			using (var play = new Play())
+			{
+				play.Start("SceneOpening");
+				GameObject ballet = Resources.Load<GameObject>("ModelFull/Ballet");
+				Object.DestroyImmediate(ballet.GetComponents<ModelCloth>().Single(c => c._clothType == ModelHandler.CLOTH_TYPE.BRACELET));
+				play.Do("wait 3");
+
+				Assert.NotNull(Play.Find("Hiphop"));
+				Assert.Equal(Vector3.one, Play.Find("TipHiphop").transform.localScale);
+			}
+		}
+
+		[Fact]
 		public void MapShowsTheSavedDancerWithHerLevelButtonsAndSwitches()
 		{
 			using (var play = new Play())
