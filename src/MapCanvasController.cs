@@ -62,15 +62,15 @@ public class MapCanvasController : GameUICanvas
             RectTransform btnChild = btnParent.GetChild(index).GetComponent<RectTransform>();
             bool enabled = index < passedLevel;
             Color color = enabled ? colorEnabled : colorDisable;
-            for (int chidIndex = 0; chidIndex < btnChild.childCount; chidIndex++)
+            for (int childIndex = 0; childIndex < btnChild.childCount; childIndex++)
             {
-                var chidIamge = btnChild.GetChild(chidIndex).GetComponent<Image>();
-                if (null != chidIamge)
+                var childImage = btnChild.GetChild(childIndex).GetComponent<Image>();
+                if (null != childImage)
                 {
-                    chidIamge.color = color;
-                    if ("Btn" == chidIamge.gameObject.name)
+                    childImage.color = color;
+                    if ("Btn" == childImage.gameObject.name)
                     {
-                        chidIamge.raycastTarget = enabled;
+                        childImage.raycastTarget = enabled;
                     }
                 }
             }
@@ -105,24 +105,24 @@ public class MapCanvasController : GameUICanvas
         
         var btnChild = btnParent.GetChild(passed).GetComponent<RectTransform>();
         _showEntryParticle.GetComponent<RectTransform>().anchoredPosition = btnChild.anchoredPosition;
-        for (int chidIndex = 0; chidIndex < btnChild.childCount; chidIndex++)
+        for (int childIndex = 0; childIndex < btnChild.childCount; childIndex++)
         {
-            Image chidIamge = btnChild.GetChild(chidIndex).GetComponent<Image>();
-            if (null != chidIamge)
+            Image childImage = btnChild.GetChild(childIndex).GetComponent<Image>();
+            if (null != childImage)
             {
                 // Resets to grey first so the fade always starts from the locked color, even on a
                 // repeated call.
-                chidIamge.color = colorDisable;
+                childImage.color = colorDisable;
                 // OnStart runs once for each child image, so the particle and the sound are
                 // started again for every image under the button.
-                chidIamge.DOColor(colorEnabled, 1.2f).OnStart(()=>
+                childImage.DOColor(colorEnabled, 1.2f).OnStart(()=>
                 {
                     _showEntryParticle.Play();
                     AudioManager.Instance.PlaySoundEffect(GameResPath.SFX_SHINY);
                 });
-                if ("Btn" == chidIamge.gameObject.name)
+                if ("Btn" == childImage.gameObject.name)
                 {
-                    chidIamge.raycastTarget = true;
+                    childImage.raycastTarget = true;
                 }
             }
         }
