@@ -27,7 +27,7 @@ public class BaseModelHandler : MonoBehaviour
     /// Restarts the state from time 0 on layer 0. Returns the clip length, or 0 when no clip has
     /// that name. Each call replaces the stored completion callback.
     /// </summary>
-    public float PlayAnimtion(string animName, CallbackType.CallbackV callback = null)
+    public float PlayAnimation(string animName, CallbackType.CallbackV callback = null)
     {
         var clips = _model.animator.runtimeAnimatorController.animationClips;
         AnimationClip clip = null;

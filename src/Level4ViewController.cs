@@ -235,7 +235,7 @@ public class Level4ViewController : MonoBehaviour
         var mc = obj.GetComponent<BaseModelHandler>();
         mc.Init(() =>
         {
-            mc.PlayAnimtion("huxi");
+            mc.PlayAnimation("huxi");
             if (null != callback)
             {
                 callback();
@@ -328,7 +328,7 @@ public class Level4ViewController : MonoBehaviour
     }
 
     /// <summary>
-    /// Returns the clip length from PlayAnimtion so callers can time the next step; on finishing,
+    /// Returns the clip length from PlayAnimation so callers can time the next step; on finishing,
     /// the dancer falls back to its idle loop before the callback.
     /// </summary>
     public float PlayRoleResultAnimation(GameManager.RoleType roleType, bool isWin, CallbackType.CallbackV callback)
@@ -336,7 +336,7 @@ public class Level4ViewController : MonoBehaviour
         float time = 0f;
         if (roleType == GameManager.RoleType.Ballet)
         {
-            time = _ballet.PlayAnimtion((isWin ? "winner" : "loser"), () =>
+            time = _ballet.PlayAnimation((isWin ? "winner" : "loser"), () =>
             {
                 _ballet.DoDefaultAnim();
                 callback();
@@ -344,7 +344,7 @@ public class Level4ViewController : MonoBehaviour
         }
         else
         {
-            time = _hiphop.PlayAnimtion((isWin ? "hiphop_lv6_huanhu" : "hiphop_lv4_shibai"), () =>
+            time = _hiphop.PlayAnimation((isWin ? "hiphop_lv6_huanhu" : "hiphop_lv4_shibai"), () =>
             {
                 _hiphop.DoDefaultAnim();
                 callback();
@@ -360,7 +360,7 @@ public class Level4ViewController : MonoBehaviour
         string animType = roleType == GameManager.RoleType.Ballet ? "am" : "hiphop_";
         var model = roleType == GameManager.RoleType.Ballet ? _ballet : _hiphop;
         string animName = string.Format("{0}{1}", animType, animIndex);
-        float time = model.PlayAnimtion(animName, () =>
+        float time = model.PlayAnimation(animName, () =>
         {
             model.DoDefaultAnim();
             callback();
@@ -370,22 +370,22 @@ public class Level4ViewController : MonoBehaviour
         {
             if (null != _balletNpc1)
             {
-                _balletNpc1.PlayAnimtion(animName);
+                _balletNpc1.PlayAnimation(animName);
             }
             if (null != _balletNpc2)
             {
-                _balletNpc2.PlayAnimtion(animName);
+                _balletNpc2.PlayAnimation(animName);
             }
         }
         else
         {
             if (null != _hiphopNpc1)
             {
-                _hiphopNpc1.PlayAnimtion(animName);
+                _hiphopNpc1.PlayAnimation(animName);
             }
             if (null != _hiphopNpc2)
             {
-                _hiphopNpc2.PlayAnimtion(animName);
+                _hiphopNpc2.PlayAnimation(animName);
             }
         }
         
@@ -394,9 +394,9 @@ public class Level4ViewController : MonoBehaviour
 
     public float PlayMCAnimation(string animName, CallbackType.CallbackV callback = null)
     {
-        var time = _mc.PlayAnimtion(animName, () =>
+        var time = _mc.PlayAnimation(animName, () =>
         {
-            _mc.PlayAnimtion("huxi");
+            _mc.PlayAnimation("huxi");
             if (null != callback)
             {
                 callback();

@@ -130,7 +130,7 @@ public class Level6ViewController : MonoBehaviour
 		Debug.Log("animName:" + animName);
 		// When the clip ends, the model returns to its default animation before the caller's
 		// callback runs.
-		float duration = _model.PlayAnimtion(animName, () =>
+		float duration = _model.PlayAnimation(animName, () =>
 		{
 			// default
 			_model.DoDefaultAnim();

@@ -84,7 +84,7 @@ public class ModelHandler : BaseModelHandler
     public void DoDefaultAnim()
     {
         string animationName = _roleType == GameManager.RoleType.Ballet ? "huxi" : "hiphop_huxi";
-        PlayAnimtion(animationName, null);
+        PlayAnimation(animationName, null);
     }
 
     public void UpdateCloth(CLOTH_TYPE clothType, int index, CallbackType.CallbackI callback = null)

@@ -68,7 +68,7 @@ public class OpeningCanvasController : GameUICanvas
                                 _mc.transform.localPosition += _preloadWaitOffset;
 
                                 // Start MC role story.
-                                _mc.PlayAnimtion("huxi", null);
+                                _mc.PlayAnimation("huxi", null);
 
                                 _ballet.DoDefaultAnim();
                                 _hiphop.DoDefaultAnim();
@@ -79,11 +79,11 @@ public class OpeningCanvasController : GameUICanvas
                                 seq.AppendInterval(0.5f);
                                 seq.AppendCallback(() =>
                                 {
-                                    _mc.PlayAnimtion(
+                                    _mc.PlayAnimation(
                                         "story",
                                         () =>
                                         {
-                                            _mc.PlayAnimtion("huxi", null);
+                                            _mc.PlayAnimation("huxi", null);
                                         }
                                     );
                                     AudioManager.Instance.PlaySoundEffect(
@@ -96,7 +96,7 @@ public class OpeningCanvasController : GameUICanvas
                                 seq.AppendCallback(() =>
                                 {
                                     _tipBallet.DOScale(Vector3.one, 0.5f).SetEase(Ease.OutBack);
-                                    _ballet.PlayAnimtion("am7", () =>
+                                    _ballet.PlayAnimation("am7", () =>
                                     {
                                         _ballet.DoDefaultAnim();
                                     });
@@ -105,7 +105,7 @@ public class OpeningCanvasController : GameUICanvas
                                 seq.AppendCallback(() =>
                                 {
                                     _tipHiphop.DOScale(Vector3.one, 0.5f).SetEase(Ease.OutBack);
-                                    _hiphop.PlayAnimtion("hiphop_2", () =>
+                                    _hiphop.PlayAnimation("hiphop_2", () =>
                                     {
                                         _hiphop.DoDefaultAnim();
                                     });
