@@ -136,11 +136,11 @@ public class OpeningCanvasController : GameUICanvas
         model.transform.localScale = new Vector3(scale, scale, 1);
 
         // Set callback.
-        BaseModelHandler modelHandel = model.GetComponent<BaseModelHandler>();
+        BaseModelHandler modelHandler = model.GetComponent<BaseModelHandler>();
         // The callback is wrapped without a null check, so callers must pass a non-null one.
-        modelHandel.Init(() => { callback.Invoke(); });
+        modelHandler.Init(() => { callback.Invoke(); });
 
-        return modelHandel;
+        return modelHandler;
     }
 
     public void SelectBallet()
