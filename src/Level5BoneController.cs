@@ -28,24 +28,24 @@ public class Level5BoneController : BasePopupScene
         _listTargetPos.Clear();
         // Slots and scales are indexed by item position, so _arrayItem may hold at most five
         // entries or this loop throws.
-        var listPosX = new Vector2[] {new Vector2(-231, 0), new Vector2(-117, 0), new Vector2(0, 0),
+        var listToPos = new Vector2[] {new Vector2(-231, 0), new Vector2(-117, 0), new Vector2(0, 0),
                                         new Vector2(114, 0), new Vector2(244, 0) };
-        var listPow = new float[] { 0.8f, 0.8f, 0.8f, 1f, 1f };
+        var listToScale = new float[] { 0.8f, 0.8f, 0.8f, 1f, 1f };
         _tip.GetComponent<Image>().enabled = false;
         float time = 0.1f;
-        var bondesSequence = DOTween.Sequence();
+        var bonesSequence = DOTween.Sequence();
         for (int i = 0; i < _arrayItem.Length; i++)
         {
             var item = _arrayItem[i].GetComponent<RectTransform>();
             // The starting position is recorded as the drop target before the piece scatters.
             _listTargetPos.Add(item.anchoredPosition);
-            var toPos = listPosX[i];
-            var toScale = listPow[i];
+            var toPos = listToPos[i];
+            var toScale = listToScale[i];
 
             // Intervals grow by 0.1s per piece (0.1, 0.2, 0.3...) and accumulate, so each later
             // piece waits longer than the previous one.
-            bondesSequence.AppendInterval(time);
-            bondesSequence.AppendCallback(() =>
+            bonesSequence.AppendInterval(time);
+            bonesSequence.AppendCallback(() =>
             {
                 var sequence = DOTween.Sequence();
                 sequence.AppendCallback(() =>
@@ -57,7 +57,7 @@ public class Level5BoneController : BasePopupScene
             });
             time += 0.1f;
         }
-        bondesSequence.AppendCallback(() =>
+        bonesSequence.AppendCallback(() =>
         {
             CheckShowTip();
         });
@@ -136,9 +136,9 @@ public class Level5BoneController : BasePopupScene
     private void UpdateProgress(int index)
     {
         // Fraction of pieces placed, e.g. 3 of 5 gives 0.6.
-        var fromValue = 1f * index / (_arrayItem.Length);
+        var toValue = 1f * index / (_arrayItem.Length);
         _progress.DOKill();
-        _progress.DOFillAmount(fromValue, 0.4f).OnComplete(() =>
+        _progress.DOFillAmount(toValue, 0.4f).OnComplete(() =>
         {
             // Earlier fills finish without closing; DOKill above means only the last fill's
             // completion can reach Close.
