@@ -89,8 +89,8 @@ public class Level4CanvasController :  GameUICanvas{
         float posX = 0f;
         float space = 20f;
 
-        Color colorChair                     = new Color(1f, 1f, 1f, 1f);
-        Color colorWhiteDisableSmallBackdrop = new Color(0.4f, 0.4f, 0.4f, 1f);
+        Color colorEnabled = new Color(1f, 1f, 1f, 1f);
+        Color colorDisable = new Color(0.4f, 0.4f, 0.4f, 1f);
 
         float animTime = 0.5f;
 
@@ -105,11 +105,11 @@ public class Level4CanvasController :  GameUICanvas{
                 posX += trans.sizeDelta.x*scale/2;
             }
 
-            Color color = colorWhiteDisableSmallBackdrop;
+            Color color = colorDisable;
             bool enableRaycast = false;
             if(_currentPose == i){
                 poseX = posX;
-                color = colorChair;
+                color = colorEnabled;
                 enableRaycast = true;
             }
             // Only the selected pose receives clicks, so OnClickPos always acts on _currentPose.
@@ -245,9 +245,9 @@ public class Level4CanvasController :  GameUICanvas{
                         LoopPlayAnimation(roleType2, 0, ()=>{
                             // Both sides have danced; the result follows after a short pause
                             // whatever the routine outcome.
-                            Sequence lose = DOTween.Sequence();
-                            lose.AppendInterval(1.5f);
-                            lose.AppendCallback(()=>{
+                            Sequence toResult = DOTween.Sequence();
+                            toResult.AppendInterval(1.5f);
+                            toResult.AppendCallback(()=>{
                                 ShowResult();
                             });
                         });
