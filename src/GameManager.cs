@@ -305,7 +305,7 @@ public class GameManager {
 
 		Role = RoleType.Ballet;
 		ResetCurrentIndex ();
-		ResetPasssIndex ();
+		ResetPassIndex ();
 		ResetBalletData ();
 
 		// hiphop
@@ -397,7 +397,7 @@ public class GameManager {
         }
     }
 
-	void ResetPasssIndex(){
+	void ResetPassIndex(){
 		_passLevelIndex = 0;
 		PlayerPrefs.SetInt (KEY_PASS_LEVEL_INDEX, _passLevelIndex);
 		PlayerPrefs.Save ();
@@ -634,7 +634,7 @@ public class GameManager {
 	#endregion
 
 	//----------------------------------------------------------
-	#region Foctory level save info
+	#region Factory level save info
 	//----------------------------------------------------------
 	void AddTargetTextureToList(ref List<Texture2D> list, Transform target, Vector2 saveSize){
 		Texture2D tex = null;
@@ -653,14 +653,14 @@ public class GameManager {
 			// ReadPixels copies from RenderTexture.active, so the painter's texture is made active
 			// just for the copy. The previous active texture is put back afterwards so other
 			// rendering is unaffected.
-			RenderTexture pretT = RenderTexture.active;
+			RenderTexture preActive = RenderTexture.active;
 			RenderTexture.active = renderT;
 
 			tex = new Texture2D (target.GetComponent <RenderTexturePainter> ().canvasWidth, target.GetComponent <RenderTexturePainter> ().canvasHeight);       
 			tex.ReadPixels (new Rect (0, 0, renderT.width, renderT.height), 0, 0);
 			tex.Apply ();
 
-			RenderTexture.active = pretT;
+			RenderTexture.active = preActive;
 		} else {
 			return;
 		}
@@ -673,21 +673,21 @@ public class GameManager {
 		}
 		// Graphics.Blit scales the source to the output size, which is how every layer ends up at
 		// the same size.
-		RenderTexture finalis = RenderTexture.GetTemporary(textureWidth, textureHeight, 0, RenderTextureFormat.Default, RenderTextureReadWrite.Linear);
-		Graphics.Blit(tex, finalis);
+		RenderTexture scaledRender = RenderTexture.GetTemporary(textureWidth, textureHeight, 0, RenderTextureFormat.Default, RenderTextureReadWrite.Linear);
+		Graphics.Blit(tex, scaledRender);
 		if (null == target.GetComponent <SpriteRenderer> ()) {
 			// The painter's copy was made above for this blit alone.
 			Object.Destroy (tex);
 		}
 		RenderTexture preRender = RenderTexture.active;
-		RenderTexture.active = finalis;
+		RenderTexture.active = scaledRender;
 
 		Texture2D targetTexture = new Texture2D(textureWidth, textureHeight);
-		targetTexture.ReadPixels(new Rect(0, 0, finalis.width, finalis.height), 0, 0);
+		targetTexture.ReadPixels(new Rect(0, 0, scaledRender.width, scaledRender.height), 0, 0);
 		targetTexture.Apply();
 
 		RenderTexture.active = preRender;
-		RenderTexture.ReleaseTemporary (finalis);
+		RenderTexture.ReleaseTemporary (scaledRender);
 		list.Add (targetTexture);
 	}
 
