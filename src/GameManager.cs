@@ -185,8 +185,7 @@ public class GameManager {
 
 	public int GetDataValue(RoleType roleType,ROLE_DATA roleData){
 		Dictionary<ROLE_DATA,int> dic = roleType == RoleType.Ballet ? _dicDataBallet : _dicDataHiphop;
-		int result = dic [roleData];
-		return result;
+		return dic [roleData];
 	}
 
 	int GetRoleDataValue(ROLE_DATA roleData){
@@ -409,7 +408,7 @@ public class GameManager {
         get { return _mapPlayerIndex; }
         set
         {
-            _mapPlayerIndex = value; ;
+            _mapPlayerIndex = value;
             PlayerPrefs.SetInt(KEY_MAP_PLAYER_INDEX, _mapPlayerIndex);
             PlayerPrefs.Save();
         }

@@ -510,7 +510,7 @@ public class Level6CanvasController : GameUICanvas
 
 	private void ShowGameOver()
 	{
-		GameOverController tempShow = Instantiate(Resources.Load<GameOverController>("GameOverCanvas")).GetComponent<GameOverController>();
+		Instantiate(Resources.Load<GameOverController>("GameOverCanvas"));
 	}
 
 	private void UpdateProgress(CallbackType.CallbackV callback)

@@ -47,8 +47,7 @@ public class ModelCloth : MonoBehaviour
 
     string GetUrlByIndex(int index, string slotName)
     {
-        string url = string.Format(_formatImage, _roleType.ToString(), slotName, index);
-        return url;
+        return string.Format(_formatImage, _roleType.ToString(), slotName, index);
     }
 
     void UpdateClothBySlotName(int index, string dbSlotName, int cacheIndex, CallbackType.CallbackI callback = null)

@@ -28,11 +28,11 @@ public class SceneLevel6Manager : GameSceneManager
 		string bgMusicName = string.Empty;
 		if (GameManager.Instance.Role == GameManager.RoleType.Ballet)
 		{
-			bgMusicName = string.Format("BgMusic/Ballet/1");
+			bgMusicName = "BgMusic/Ballet/1";
 		}
 		else
 		{
-			bgMusicName = string.Format("BgMusic/Hiphop/2");
+			bgMusicName = "BgMusic/Hiphop/2";
 		}
 
 		AudioManager.Instance.PlayBgMusic(bgMusicName);
