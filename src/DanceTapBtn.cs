@@ -98,9 +98,9 @@ public class DanceTapBtn : MonoBehaviour
 			_successSoundCount = 0;
 		}
 
-		string[] suStrings = { "Good", "Cool", "Perfect" };
-		int index = Random.Range(0, suStrings.Length);
-		ShowTip(suStrings[index], () =>
+		string[] successTipNames = { "Good", "Cool", "Perfect" };
+		int index = Random.Range(0, successTipNames.Length);
+		ShowTip(successTipNames[index], () =>
 		{
 			IsDoneCallback(true);
 		}, mute);
@@ -116,15 +116,15 @@ public class DanceTapBtn : MonoBehaviour
 
 	private void InitTapParticle()
 	{
-		Particle2DUGUI temp = Instantiate(_tapParticlePrefab).GetComponent<Particle2DUGUI>();
+		Particle2DUGUI tapParticle = Instantiate(_tapParticlePrefab).GetComponent<Particle2DUGUI>();
 		// Particles go under the "Tip" child of the button parent's parent, which this code
 		// requires to exist.
-		temp.GetComponent<RectTransform>().SetParent(GetComponent<RectTransform>().parent.parent.Find("Tip"));
-		temp.transform.localPosition = Vector3.zero;
-		temp.GetComponent<RectTransform>().anchoredPosition = GetComponent<RectTransform>().anchoredPosition;
-		temp.GetComponent<RectTransform>().localScale = Vector3.one;
+		tapParticle.GetComponent<RectTransform>().SetParent(GetComponent<RectTransform>().parent.parent.Find("Tip"));
+		tapParticle.transform.localPosition = Vector3.zero;
+		tapParticle.GetComponent<RectTransform>().anchoredPosition = GetComponent<RectTransform>().anchoredPosition;
+		tapParticle.GetComponent<RectTransform>().localScale = Vector3.one;
 
-		_tapParticle = temp;
+		_tapParticle = tapParticle;
 	}
 
 	private void ShowTip(string tipName, CallbackType.CallbackV callback, bool isMute = false)

@@ -312,15 +312,15 @@ public class Level6CanvasController : GameUICanvas
 			}
 		}
 
-		RectTransform temp = _listTargetPos[index];
-		_listTargetPos.Remove(temp);
+		RectTransform targetPos = _listTargetPos[index];
+		_listTargetPos.Remove(targetPos);
 
 		if (_listTargetPos.Count == 0)
 		{
-			_lastTargetPos = temp;
+			_lastTargetPos = targetPos;
 		}
 
-		return temp;
+		return targetPos;
 	}
 
 	private void NextTapBtn()

@@ -31,13 +31,13 @@ public class Level6ViewController : MonoBehaviour
 		string modelName = string.Format("ModelFull/{0}", roleType.ToString());
 		GameObject prefab = Resources.Load<GameObject>(modelName);
 
-		GameObject temp = Instantiate(prefab);
-		temp.transform.SetParent(_modelParent);
-		temp.name = prefab.name;
+		GameObject modelObj = Instantiate(prefab);
+		modelObj.transform.SetParent(_modelParent);
+		modelObj.name = prefab.name;
 
-		temp.transform.localPosition = _waitPos;
-		temp.transform.localScale = new Vector3(scale, scale, 1);
-		ModelHandler modelHandler = temp.GetComponent<ModelHandler>();
+		modelObj.transform.localPosition = _waitPos;
+		modelObj.transform.localScale = new Vector3(scale, scale, 1);
+		ModelHandler modelHandler = modelObj.GetComponent<ModelHandler>();
 		modelHandler.Init(() =>
 		{
 			modelHandler.DoDefaultAnim();
@@ -64,9 +64,9 @@ public class Level6ViewController : MonoBehaviour
 			return;
 		}
 
-		Sequence temp = DOTween.Sequence();
-		temp.Append(_view.DOLocalMove(viewToPos, 1.0f));
-		temp.Join(_view.DOScale(new Vector3(viewToScale, viewToScale, 1), 1.0f));
+		Sequence focusSequence = DOTween.Sequence();
+		focusSequence.Append(_view.DOLocalMove(viewToPos, 1.0f));
+		focusSequence.Join(_view.DOScale(new Vector3(viewToScale, viewToScale, 1), 1.0f));
 	}
 
 	public void FocusView()

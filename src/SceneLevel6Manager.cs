@@ -64,10 +64,10 @@ public class SceneLevel6Manager : GameSceneManager
 		// init ui
 		_canvasController.InitModel(() =>
 		{
-			Sequence temp = DOTween.Sequence();
+			Sequence startSequence = DOTween.Sequence();
 			// The game starts four seconds after the model is ready.
-			temp.AppendInterval(4.0f);
-			temp.AppendCallback(() =>
+			startSequence.AppendInterval(4.0f);
+			startSequence.AppendCallback(() =>
 			{
 				_canvasController.SetUIBtnShow(true);
 				_canvasController.StartGame();
@@ -83,8 +83,8 @@ public class SceneLevel6Manager : GameSceneManager
 			GameManager.Instance.RolePassedLevelIndex = 6;
 		}
 
-		Loading temp = Instantiate(Resources.Load<Loading>("LoadingCustom"));
+		Loading loading = Instantiate(Resources.Load<Loading>("LoadingCustom"));
 
-		temp._nextSceneName = "SceneMap";
+		loading._nextSceneName = "SceneMap";
 	}
 }
