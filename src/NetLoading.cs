@@ -7,9 +7,6 @@ public class NetLoading : MonoBehaviour {
 		gameObject.GetComponent<Canvas>().worldCamera = Camera.main;
 	}
 
-	public NetLoading() {
-	}
-
 	/// <summary>
 	/// Only one overlay exists at a time. OnDestroy clears the reference, so the next Show creates
 	/// a fresh one.
