@@ -90,9 +90,9 @@ public class ToolInject : CollisionTriggerHandler
         PlayTriggerParticle(_particleAreaTrigger);
         PlayTriggerSound();
 
-        Sequence _seq = DOTween.Sequence();
-        _seq.Append(_injecter.DOAnchorPos(new Vector2(95, 207), 0.5f));
-        _seq.AppendCallback(() => 
+        Sequence seq = DOTween.Sequence();
+        seq.Append(_injecter.DOAnchorPos(new Vector2(95, 207), 0.5f));
+        seq.AppendCallback(() => 
         {
             // Stage and target are set only after the tween, so a tap cannot run stage 0 with a
             // null target.
@@ -109,8 +109,8 @@ public class ToolInject : CollisionTriggerHandler
     /// </summary>
     public void OnClickInject()
     {
-        Sequence _seq = DOTween.Sequence();
-        _seq.AppendCallback(() => 
+        Sequence seq = DOTween.Sequence();
+        seq.AppendCallback(() => 
         {
             HideFingerTip();
         });
@@ -119,7 +119,7 @@ public class ToolInject : CollisionTriggerHandler
         // the next stage.
         if(_currentStep == 0)
         {
-            _seq.AppendCallback(() => 
+            seq.AppendCallback(() => 
             {
                 AudioManager.Instance.PlaySoundEffect(_triggerVO);
                 OnChangeAction();
@@ -127,9 +127,9 @@ public class ToolInject : CollisionTriggerHandler
                 OnInjectOne.Invoke();
             });
             // Handle y drops 86 to 60, 40, 30 while the fill falls 1, 0.6, 0.3, 0.
-            _seq.Append(_injectHandle.DOAnchorPos(new Vector2(0, 60), 1.2f));
-            _seq.Join(_liquid.DOFillAmount(0.6f, 1.2f));
-            _seq.AppendCallback(() => 
+            seq.Append(_injectHandle.DOAnchorPos(new Vector2(0, 60), 1.2f));
+            seq.Join(_liquid.DOFillAmount(0.6f, 1.2f));
+            seq.AppendCallback(() => 
             {
                 ShowFingerTip();
             });
@@ -138,9 +138,9 @@ public class ToolInject : CollisionTriggerHandler
         }
         else if(_currentStep == 1)
         {
-            _seq.Append(_injectHandle.DOAnchorPos(new Vector2(0, 40), 1.2f));
-            _seq.Join(_liquid.DOFillAmount(0.3f, 1.2f));
-            _seq.AppendCallback(() => 
+            seq.Append(_injectHandle.DOAnchorPos(new Vector2(0, 40), 1.2f));
+            seq.Join(_liquid.DOFillAmount(0.3f, 1.2f));
+            seq.AppendCallback(() => 
             {
                 ShowFingerTip();
             });
@@ -149,9 +149,9 @@ public class ToolInject : CollisionTriggerHandler
         }
         else if(_currentStep == 2)
         {
-            _seq.Append(_injectHandle.DOAnchorPos(new Vector2(0, 30), 1.2f));
-            _seq.Join(_liquid.DOFillAmount(0, 1.2f));
-            _seq.AppendCallback(() => 
+            seq.Append(_injectHandle.DOAnchorPos(new Vector2(0, 30), 1.2f));
+            seq.Join(_liquid.DOFillAmount(0, 1.2f));
+            seq.AppendCallback(() => 
             {
                 // Parks the injector far off screen instead of deactivating it.
                 _injecter.anchoredPosition = new Vector2(2000, 2000);

@@ -58,13 +58,13 @@ public class ToolScar : CollisionTriggerHandler
         // Walks backwards so the hint sits on the highest-index wound still active.
         for(int i = _arrayTarget.Length - 1; i >= 0; i--)
         {
-            var _target = _arrayTarget[i];
-            if(_target.activeSelf)
+            var target = _arrayTarget[i];
+            if(target.activeSelf)
             {
                 ShowTargetTip(_tip.GetComponent<SpriteRenderer>());
 
                 // One unit above the wound so the hint does not cover it.
-                _tip.transform.localPosition = _target.transform.localPosition + new Vector3(0, 1, 0);
+                _tip.transform.localPosition = target.transform.localPosition + new Vector3(0, 1, 0);
                 break;
             }
         }
@@ -117,19 +117,19 @@ public class ToolScar : CollisionTriggerHandler
 
         base.OnInAreaDone(tool);
 
-        int _index = -1;
+        int index = -1;
         for(int i = 0; i < _arrayTarget.Length; i++)
         {
             // Contacts on colliders outside the target list do not count towards completion.
             if(tool.CurrentCollider.gameObject == _arrayTarget[i].gameObject)
             {
-                _index = i;
+                index = i;
                 break;
             }
         }
 
         // 目標物不合
-        if(_index == -1)
+        if(index == -1)
         {
             return;
         }
@@ -149,7 +149,7 @@ public class ToolScar : CollisionTriggerHandler
         }
 
         // Passes a 1-based target index.
-        OnDoneOne.Invoke(_index + 1);
+        OnDoneOne.Invoke(index + 1);
 
         // Deactivating the wound stops it counting twice and lets UpdateTipPos move on to the next
         // one.

@@ -94,14 +94,14 @@ public class ToolXRay : CollisionTriggerHandler
         PlayTriggerParticle(_particleAreaTrigger);
         PlayTriggerSound();
 
-        Sequence _seq = DOTween.Sequence();
-        _seq.Append(_xray.DOAnchorPos(new Vector2(184, 3), 0.5f));
-        _seq.AppendCallback(() => 
+        Sequence seq = DOTween.Sequence();
+        seq.Append(_xray.DOAnchorPos(new Vector2(184, 3), 0.5f));
+        seq.AppendCallback(() => 
         {
             AudioManager.Instance.PlaySoundEffect(_triggerVO);
         });
-        _seq.AppendInterval(0.5f);
-        _seq.AppendCallback(() => 
+        seq.AppendInterval(0.5f);
+        seq.AppendCallback(() => 
         {
             SetToolPickup(false);
             ShowPopup();
@@ -114,11 +114,11 @@ public class ToolXRay : CollisionTriggerHandler
     void ShowPopup()
     {
         // Creates a new popup each time the scan triggers.
-        var _bonePopup = Instantiate(Resources.Load<Level5BoneController>("Level5/Level5BoneCanvas"));
-        _bonePopup.CloseCallback += (bool isYes) => 
+        var bonePopup = Instantiate(Resources.Load<Level5BoneController>("Level5/Level5BoneCanvas"));
+        bonePopup.CloseCallback += (bool isYes) => 
         {
-            Sequence _seq = DOTween.Sequence();
-            _seq.AppendCallback(() => 
+            Sequence seq = DOTween.Sequence();
+            seq.AppendCallback(() => 
             {
                 OnChangeAction();
 
@@ -133,8 +133,8 @@ public class ToolXRay : CollisionTriggerHandler
             });
             // Short delay before resetting state so listeners of OnDone/OnNotDone run before the
             // tool rearms.
-            _seq.AppendInterval(0.15f);
-            _seq.AppendCallback(() => 
+            seq.AppendInterval(0.15f);
+            seq.AppendCallback(() => 
             {
                 SetToolPickup(false);
                 // Cleared only after the answer, so releasing the tool while the popup is open
