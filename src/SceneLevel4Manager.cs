@@ -43,8 +43,8 @@ public class SceneLevel4Manager : GameSceneManager
             AudioManager.Instance.PlayBgMusic("BgMusic/Hiphop/5", true, true);
         }
 
-        bool playEnterVo = false;
-        EnterModule(GameManager.ScreenName("level4"), playEnterVo);
+        bool isShowAd = false;
+        EnterModule(GameManager.ScreenName("level4"), isShowAd);
 
         ShowSimulateBanner();
         ShowIntroStory();

@@ -38,8 +38,8 @@ public class SceneLevel6Manager : GameSceneManager
 		AudioManager.Instance.PlayBgMusic(bgMusicName);
 
 		// enter module
-		bool needCheckAudioVolumn = false;
-		EnterModule(GameManager.ScreenName("level6"), needCheckAudioVolumn);
+		bool isShowAd = false;
+		EnterModule(GameManager.ScreenName("level6"), isShowAd);
 
 		// init story ui
 		ShowSimulateBanner();

@@ -13,9 +13,9 @@ public class SceneOpeningManager : GameSceneManager
 
     protected override void OnLoadingRemoved()
     {
-        bool isCore = false;
-        // Enters the story screen as a non-core module before the intro starts.
-        EnterModule(GameManager.ScreenName("noncore_story"), isCore);
+        bool isShowAd = false;
+        // Enters the story screen, with no ad, before the intro starts.
+        EnterModule(GameManager.ScreenName("noncore_story"), isShowAd);
         ShowIntroStory();
     }
 
